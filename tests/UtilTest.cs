@@ -52,5 +52,26 @@ namespace SolnoNix.Tests
                 File.Delete(path);
             }
         }
+    
+        /// <summary>
+        /// 埋め込みのログメッセージマスタが LogMessage として読み込める。
+        /// </summary>
+        [Fact]
+        public void LoadFromAssemblyResource_ReadsMessageMaster()
+        {
+            LogMessage master = XmlUtil.LoadFromAssemblyResource<LogMessage>(LogUtil.LogMessageListPath);
+
+            Assert.Equal("WARN", master.GetMessage("L0004").Level);
+        }
+
+        /// <summary>
+        /// 未知のレベル文字列は FATAL、ログ情報が無いときは WARN になる。
+        /// </summary>
+        [Fact]
+        public void GetLogLevel_FallsBackForUnknownAndMissing()
+        {
+            Assert.Equal(LogUtil.LogLevel.FATAL, LogUtil.GetLogLevel(new LogInfo { ID = "T0001", Level = "warn", Message = "{0}" }));
+            Assert.Equal(LogUtil.LogLevel.WARN, LogUtil.GetLogLevel(null));
+        }
     }
 }
