@@ -52,7 +52,7 @@ namespace SolnoNix.Tests
                 File.Delete(path);
             }
         }
-    
+
         /// <summary>
         /// 埋め込みのログメッセージマスタが LogMessage として読み込める。
         /// </summary>
