@@ -65,10 +65,9 @@ namespace SolnoNix
                                 string name = Path.GetFileNameWithoutExtension(fileAppender.File);
                                 // Keeps the text before the first dot. Example:
                                 // "C:\logs\app.main.log" gives name "app" and extension ".log", so
-                                // the search pattern is "app*.log". A name with no dot makes
-                                // IndexOf return -1, Substring throws, and the error is handled
-                                // below.
-                                name = name.Substring(0, name.IndexOf('.'));
+                                // the search pattern is "app*.log". A name with no dot is kept
+                                // whole.
+                                name = name.Split('.')[0];
                                 string extention = Path.GetExtension(fileAppender.File);
 
                                 string[] result = Directory.GetFiles(folder, string.Format("{0}*{1}", name, extention), SearchOption.TopDirectoryOnly);

@@ -90,32 +90,69 @@ namespace SolnoNix.Tests
         }
 
         /// <summary>
-        /// 削除に失敗したときは L0004 で WARN を出力する。
+        /// 日付でローテートする、ファイル名「名前yyyyMMdd.log」のアペンダーを作る。
         /// </summary>
-        [Fact]
-        public void DateRollingDelete_LogsL0004OnFailure()
+        private static RollingFileAppender CreateDateAppender(string file)
         {
-            // 拡張子の前にドットの無いファイル名では削除パターンを作れない
-            RollingFileAppender noDot = new RollingFileAppender
+            RollingFileAppender appender = new RollingFileAppender
             {
-                File = Path.Combine(_fixture.LogDirectory, "NoDot"),
+                File = file,
                 RollingStyle = RollingFileAppender.RollingMode.Date,
                 StaticLogFileName = false,
-                DatePattern = "yyyyMMdd",
+                DatePattern = "yyyyMMdd'.log'",
                 MaxSizeRollBackups = 1,
                 Layout = new PatternLayout("%message%newline")
             };
-            noDot.ActivateOptions();
-            log4net.Repository.Hierarchy.Logger holder = (log4net.Repository.Hierarchy.Logger)((Hierarchy)LogManager.GetRepository()).GetLogger("NoDotHolder");
-            holder.AddAppender(noDot);
+            appender.ActivateOptions();
+            return appender;
+        }
+
+        /// <summary>
+        /// 拡張子の前にドットの無いファイル名のアペンダーがあっても、後に続くアペンダーの古いバックアップは削除される。
+        /// </summary>
+        [Fact]
+        public void DateRollingDelete_NameWithoutDot_KeepsDeleting()
+        {
+            foreach (int day in Enumerable.Range(1, 10))
+            {
+                File.WriteAllText(Path.Combine(_fixture.LogDirectory, string.Format("MailTraceLogger.200001{0:00}.log", day)), "old");
+            }
+            // ルートのアペンダーは名前付きロガーのアペンダーより先に処理される
+            RollingFileAppender noDot = CreateDateAppender(Path.Combine(_fixture.LogDirectory, "NoDot"));
+            log4net.Repository.Hierarchy.Logger root = ((Hierarchy)LogManager.GetRepository()).Root;
+            root.AddAppender(noDot);
             try
             {
                 _fixture.Logger.DateRollingDelete();
             }
             finally
             {
-                holder.RemoveAppender(noDot);
+                root.RemoveAppender(noDot);
                 noDot.Close();
+            }
+
+            Assert.Equal(7, Directory.GetFiles(_fixture.LogDirectory, "MailTraceLogger*.log").Length);
+        }
+
+        /// <summary>
+        /// 削除に失敗したとき（ログフォルダが無い）は L0004 で WARN を出力する。
+        /// </summary>
+        [Fact]
+        public void DateRollingDelete_LogsL0004OnFailure()
+        {
+            string folder = Path.Combine(_fixture.LogDirectory, "Removed");
+            RollingFileAppender removed = CreateDateAppender(Path.Combine(folder, "Removed."));
+            removed.Close();
+            Directory.Delete(folder, true);
+            log4net.Repository.Hierarchy.Logger holder = (log4net.Repository.Hierarchy.Logger)((Hierarchy)LogManager.GetRepository()).GetLogger("RemovedHolder");
+            holder.AddAppender(removed);
+            try
+            {
+                _fixture.Logger.DateRollingDelete();
+            }
+            finally
+            {
+                holder.RemoveAppender(removed);
             }
 
             Assert.Contains("WARN  [L0004] バックアップファイルの削除に失敗しました。", ReadLog("NacCom"));
