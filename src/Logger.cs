@@ -3,7 +3,6 @@ using log4net.Appender;
 using log4net.Repository;
 using System;
 using System.IO;
-using SolnoNix;
 
 namespace SolnoNix
 {
